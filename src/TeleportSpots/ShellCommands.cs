@@ -107,7 +107,7 @@ namespace TeleportSpots
             return text.ToString();
         }
 
-        private static string Go(SpotStore store, string typed)
+        internal static string Go(SpotStore store, string typed)
         {
             // The name is checked before the world, so a bad name is reported even outside a
             // world.
@@ -130,7 +130,7 @@ namespace TeleportSpots
             return $"Teleported to {spot.Name}.";
         }
 
-        private static string Save(SpotStore store, string typed)
+        internal static string Save(SpotStore store, string typed)
         {
             var channel = Channel();
             if (channel == null)
@@ -174,7 +174,7 @@ namespace TeleportSpots
             return message;
         }
 
-        private static Spot Find(SpotStore store, string typed, out string why)
+        internal static Spot Find(SpotStore store, string typed, out string why)
         {
             why = null;
             var spots = store.Spots;
