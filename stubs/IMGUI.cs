@@ -20,13 +20,7 @@ namespace UnityEngine
 
     public sealed class GUIContent
     {
-        public GUIContent(Texture image, string tooltip)
-        {
-            this.image = image;
-            this.tooltip = tooltip;
-        }
-
-        public Texture image { get; }
+        public GUIContent(Texture image, string tooltip) => this.tooltip = tooltip;
 
         public string tooltip { get; }
     }

@@ -16,8 +16,6 @@ namespace UnityEngine
     {
         internal bool destroyed;
 
-        public string name { get; set; }
-
         public HideFlags hideFlags { get; set; }
 
         /// <summary>Immediate here; Unity waits for the end of the frame.</summary>
@@ -54,7 +52,6 @@ namespace UnityEngine
 
         public GameObject(string name)
         {
-            this.name = name;
             transform = new Transform { gameObject = this };
             components.Add(transform);
             live.Add(this);
