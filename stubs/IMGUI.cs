@@ -44,7 +44,8 @@ namespace UnityEngine
 
         internal static List<Drawn> drawn = new List<Drawn>();
         internal static string clicked, typed, focused, nextName;
-        internal static Rect area = new Rect(0, 0, Screen.width, Screen.height);
+        internal static readonly Rect screen = new Rect(0, 0, Screen.width, Screen.height);
+        internal static Rect area = screen;
 
         // The open scroll view: how high it is, how far down its controls reach, and how many don't fit.
         internal static float viewHeight = float.NaN, viewFill;
@@ -88,7 +89,7 @@ namespace UnityEngine
             GUI.drawn.Add(new Drawn { Line = $"== {text} == at {screenRect}", Rect = screenRect });
             GUI.area = screenRect;
             func(id);
-            GUI.area = new Rect(0, 0, Screen.width, Screen.height);
+            GUI.area = GUI.screen;
             return screenRect;
         }
 

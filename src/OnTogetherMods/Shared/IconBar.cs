@@ -66,7 +66,7 @@ namespace OnTogetherMods.Shared
             var icons = Icons();
             var x = Screen.width - Gap - Size;
             // In order of name, so the row doesn't depend on which mod loaded first.
-            foreach (var name in icons.Keys.Cast<string>().OrderBy(n => n, StringComparer.Ordinal).ToList())
+            foreach (var name in icons.Keys.Cast<string>().OrderBy(n => n, StringComparer.Ordinal))
             {
                 var icon = (object[])icons[name];
                 if (!((Func<bool>)icon[ShownIndex])())
