@@ -14,14 +14,12 @@ namespace TeleportSpots.Tests
         }
 
         [Fact]
-        public void NextDefaultNameCountsOnPastTakenNamesInTheirExactCase()
+        public void NextDefaultNameCountsOnPastTakenNamesInAnyCase()
         {
             BepInEx.Paths.ConfigPath = Path.GetTempPath();
             var store = new SpotStore();
-            store.Spots.Add(new Spot { Name = "Spot 2" });
+            store.Spots.Add(new Spot { Name = "spot 2" });
             Assert.Equal("Spot 3", store.NextDefaultName());
-            store.Spots[0].Name = "spot 2";
-            Assert.Equal("Spot 2", store.NextDefaultName());
         }
 
         [Fact]

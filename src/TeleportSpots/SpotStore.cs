@@ -113,12 +113,12 @@ namespace TeleportSpots
         public string NextDefaultName()
         {
             // Example: with three spots it tries Spot 4, then Spot 5 if that's taken. The match is
-            // case-sensitive.
+            // case-insensitive, like the one ShellCommands.Save makes.
             var number = Spots.Count + 1;
             while (true)
             {
                 var name = "Spot " + number;
-                if (!Spots.Exists(s => s.Name == name))
+                if (!Spots.Exists(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase)))
                 {
                     return name;
                 }
