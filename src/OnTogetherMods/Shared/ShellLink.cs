@@ -51,27 +51,16 @@ namespace OnTogetherMods.Shared
         {
             get
             {
-                int n;
-                object data = AppDomain.CurrentDomain.GetData(HandBackKey);
                 // A missing value, or one that isn't an int, counts as zero.
-                if (!(data is int))
-                {
-                    return 0;
-                }
-
-                n = (int)data;
-                return n;
+                return AppDomain.CurrentDomain.GetData(HandBackKey) is int count ? count : 0;
             }
         }
         public static bool ConsoleTyping
         {
             get
             {
-                int frame;
-                object data = AppDomain.CurrentDomain.GetData(TypingKey);
-                if (data is int)
+                if (AppDomain.CurrentDomain.GetData(TypingKey) is int frame)
                 {
-                    frame = (int)data;
                     // Example: marked on frame 100, this is true on frames 100 and 101 and false
                     // from frame 102.
                     return Time.frameCount - frame <= 1;
